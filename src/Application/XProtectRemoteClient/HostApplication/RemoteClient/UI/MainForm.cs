@@ -10,7 +10,7 @@ using VideoOS.RemoteClient.Application.Common;
 using VideoOS.RemoteClient.Application.Controllers;
 using VideoOS.RemoteClient.Application.UI;
 using VideoOS.UI.Common.Forms;
-using VideoOS.Common.Utilities.CommandLine;
+using VideoOS.Utilities.CommandLine;
 
 namespace VideoOS.RemoteClient.UI
 {
@@ -215,10 +215,10 @@ namespace VideoOS.RemoteClient.UI
                 if (containsSecurityException)
                 {
                     // we got a SecurityException - therefore showing a specific message
-                    string informationText = string.Format(VideoOS.RemoteClient.MainForm.Strings.SecurityExceptionLine1, ControllerManager.OemResourceController.ProductNameString);                    
+                    string informationText = string.Format(VideoOS.RemoteClient.MainApp.Strings.SecurityExceptionLine1, ControllerManager.OemResourceController.ProductNameString);                    
                     informationText +=  Environment.NewLine;
                     informationText += Environment.NewLine;
-                    informationText += string.Format(VideoOS.RemoteClient.MainForm.Strings.SecurityExceptionLine2, ControllerManager.OemResourceController.ProductNameString);
+                    informationText += string.Format(VideoOS.RemoteClient.MainApp.Strings.SecurityExceptionLine2, ControllerManager.OemResourceController.ProductNameString);
                     Utils.ShowMessageAsError(ControllerManager.OemResourceController.ProductNameString, informationText, null);
                 }
                 else
