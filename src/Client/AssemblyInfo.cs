@@ -1,4 +1,3 @@
-using VideoOS.UI.WPF;
 using VideoOS.UI;
 
 namespace VideoOS.Configuration

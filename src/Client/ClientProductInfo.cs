@@ -1,5 +1,4 @@
 using VideoOS.UI;
-using VideoOS.UI.WPF;
 
 namespace VideoOS.Configuration
 {

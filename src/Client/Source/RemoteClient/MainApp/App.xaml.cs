@@ -11,15 +11,13 @@ using Microsoft.Win32;
 
 using VideoOS.RemoteClient.Application;
 using VideoOS.RemoteClient.Application.Common;
-using VideoOS.RemoteClient.Application.Common.Plugin;
 using VideoOS.RemoteClient.Application.Controllers;
 using VideoOS.RemoteClient.Application.Controllers.Workroom;
 using VideoOS.RemoteClient.Application.Data.Export.Job.ExportTasks;
 using VideoOS.RemoteClient.Application.Managers.Offline.ViewerBuilder;
-using VideoOS.RemoteClient.Application.Native;
 using VideoOS.RemoteClient.Application.Management;
 using VideoOS.RemoteClient.Application.UI.SmartMap;
-using VideoOS.RemoteClient.UI.Common.WPF.Utils.MvvmHelpers;
+using VideoOS.UI.Common.WPF.Utils.MvvmHelpers;
 using VideoOS.RemoteClient.UI.Login;
 using VideoOS.UI.Common.IoC.DoNotUse;
 
@@ -29,7 +27,6 @@ using CommandLine = VideoOS.Utilities.CommandLine.Arguments;
 
 using Syncfusion.Licensing;
 
-using VideoOS.UI.Common;
 using VideoOS.UI.Common.Managers;
 
 
@@ -101,6 +98,7 @@ namespace VideoOS.RemoteClient.MainApp
 			}
 
 			AutofacContainer.AddModules(new MainAppModules());
+			DependencyRegistrations.OnAppStartup(new ViewLocatorController(viewLocator));
 
 			// Read arguments.
 			Args = new CommandLine(e.Args);

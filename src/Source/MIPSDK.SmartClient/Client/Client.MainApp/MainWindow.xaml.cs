@@ -22,7 +22,6 @@ using VideoOS.UI.Common;
 using System.Collections.Generic;
 using VideoOS.RemoteClient.Common.Definition;
 using VideoOS.RemoteClient.UI.Common.WPF.Utils.MessageBox;
-using VideoOS.Shared;
 using WF = System.Windows.Forms;
 using VideoOS.RemoteClient.UI.Common.WPF.Utils.Threading;
 using Telemetry = VideoOS.Common.Telemetry.Telemetry;

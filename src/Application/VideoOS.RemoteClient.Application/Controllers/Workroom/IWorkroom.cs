@@ -1,0 +1,6 @@
+namespace VideoOS.RemoteClient.Application.Controllers.Workroom
+{
+    public interface IWorkroom
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace VideoOS.RemoteClient.Common.Definition
+{
+    public enum OptionAvailable
+    {
+        True,
+        False
+    }
+}

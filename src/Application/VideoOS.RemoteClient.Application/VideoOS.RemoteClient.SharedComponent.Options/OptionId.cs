@@ -1,0 +1,9 @@
+namespace VideoOS.RemoteClient.SharedComponent.Options
+{
+    public enum OptionId
+    {
+        TitleBarCloseXButton,
+        EnableWindowMinimizeButton,
+        EnableWindowMaximizeButton
+    }
+}

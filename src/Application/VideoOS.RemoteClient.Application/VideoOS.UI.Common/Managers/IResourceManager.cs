@@ -1,0 +1,6 @@
+namespace VideoOS.UI.Common.Managers
+{
+    public interface IResourceManager
+    {
+    }
+}
