@@ -69,7 +69,7 @@ namespace VideoOS.RemoteClient.Application.Managers.Offline.ViewerBuilder
         {
             try
             {
-                string programFolder = AppDomain.CurrentDomain.BaseDirectory;
+                string programFolder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
                 string clientFilesFolder = Path.Combine(_outputPath, _clientFilesDirectoryName);
                 string[] files = Directory.GetFiles(programFolder, "*", SearchOption.AllDirectories);
                 for (int i = 0; i < files.Length; i++)
@@ -80,7 +80,7 @@ namespace VideoOS.RemoteClient.Application.Managers.Offline.ViewerBuilder
                         return;
                     }
 
-                    string target = Path.Combine(clientFilesFolder, files[i].Substring(programFolder.Length));
+                    string target = Path.Combine(clientFilesFolder, files[i].Substring(programFolder.Length + 1));
                     Directory.CreateDirectory(Path.GetDirectoryName(target));
                     File.Copy(files[i], target, true);
                     Progress = (i + 1) * 100 / files.Length;
