@@ -121,18 +121,7 @@ namespace Tests
         private static void ReportAndCloseDialog()
         {
             Form dialog = null;
-            SpinWait.SpinUntil(() =>
-            {
-                try
-                {
-                    dialog = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Modal && form.IsHandleCreated);
-                }
-                catch (InvalidOperationException)
-                {
-                    // The forms changed while they were read.
-                }
-                return dialog != null;
-            });
+            SpinWait.SpinUntil(() => (dialog = RemoteClientTests.FindOpenForm(form => form.Modal && form.IsHandleCreated)) != null);
             dialog.Invoke(() =>
             {
                 Console.WriteLine(dialog.GetType().Name);

@@ -35,17 +35,25 @@ namespace Tests
             _application = (RemoteClientApplication)typeof(MainForm).GetField("_application", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
         }
 
-        private bool Started()
+        /// <summary>
+        /// The open form that matches, if any; null also when the forms changed while they were read.
+        /// </summary>
+        internal static Form FindOpenForm(Func<Form, bool> match)
         {
             try
             {
-                _form = System.Windows.Forms.Application.OpenForms.OfType<MainForm>().FirstOrDefault(form => form.IsHandleCreated);
-                return _form?.Invoke(() => _form.Text == ProductName) is true;
+                return System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(match);
             }
             catch (InvalidOperationException)
             {
-                return false; // The forms changed while they were read.
+                return null;
             }
+        }
+
+        private bool Started()
+        {
+            _form = (MainForm)FindOpenForm(form => form is MainForm && form.IsHandleCreated);
+            return _form?.Invoke(() => _form.Text == ProductName) is true;
         }
 
         private void CloseAndWait()
