@@ -254,6 +254,7 @@ namespace VideoOS.RemoteClient.MainApp
 		private void Console_CancelKeyPress(object sender, ConsoleCancelEventArgs e)
 		{
 			_isCanceled = true;
+			e.Cancel = true;
 		}
 
 		/// <summary>
