@@ -409,8 +409,7 @@ namespace VideoOS.RemoteClient.MainApp
 			{
 				if (File.Exists(ForceDedicatedGraphicsProcessorFilePath) == false)
 				{
-					force = null;
-					return force;
+					return null;
 				}
 
 				string content = File.ReadAllText(ForceDedicatedGraphicsProcessorFilePath);

@@ -292,7 +292,7 @@ namespace VideoOS.RemoteClient.MainApp
             IntPtr handle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
 
             EnumOption enableCloseXButtonOption =
-                (EnumOption)ControllerManager.ApplicationController.OptionManager.GetOption(OptionId.TitleBarCloseXButton);
+                ControllerManager.ApplicationController.OptionManager.GetOption(OptionId.TitleBarCloseXButton);
             if ((OptionAvailable)enableCloseXButtonOption.Value == OptionAvailable.False)
             {
                 IntPtr menu = NativeMethods.GetSystemMenu(handle, false);
@@ -302,17 +302,17 @@ namespace VideoOS.RemoteClient.MainApp
                 }
             }
 
-            int newWindowStyle = NativeMethods.GetWindowLong(handle, (int)NativeMethods.GWL_STYLE);
+            int newWindowStyle = NativeMethods.GetWindowLong(handle, NativeMethods.GWL_STYLE);
 
             EnumOption enableMinimizeOption =
-                (EnumOption)ControllerManager.ApplicationController.OptionManager.GetOption(OptionId.EnableWindowMinimizeButton);
+                ControllerManager.ApplicationController.OptionManager.GetOption(OptionId.EnableWindowMinimizeButton);
             if ((OptionAvailable)enableMinimizeOption.Value == OptionAvailable.False) //Explicitly False, default is on
             {
                 newWindowStyle &= ~NativeMethods.WS_MINIMIZEBOX;
             }
 
             EnumOption enableMaximizeOption =
-                (EnumOption)ControllerManager.ApplicationController.OptionManager.GetOption(OptionId.EnableWindowMaximizeButton);
+                ControllerManager.ApplicationController.OptionManager.GetOption(OptionId.EnableWindowMaximizeButton);
             if ((OptionAvailable)enableMaximizeOption.Value == OptionAvailable.False) //Explicitly False, default is on
             {
                 newWindowStyle &= ~NativeMethods.WS_MAXIMIZEBOX;
@@ -441,7 +441,7 @@ namespace VideoOS.RemoteClient.MainApp
                         var pluginDirectory = System.IO.Path.GetDirectoryName(pluginDefinition.GetType().Assembly.Location);
                         if (pluginDirectory.Contains(pluginsFolderPart) && assemblyDirectory.StartsWith(pluginDirectory))
                         {
-                            message = string.Format(CultureInfo.CurrentCulture, Strings.UnhandledExceptionRelatedToMipMessage, OemResourceController.Instance.ProductNameString, ((PluginDefinition)pluginDefinition).Name, pluginDirectory);
+                            message = string.Format(CultureInfo.CurrentCulture, Strings.UnhandledExceptionRelatedToMipMessage, OemResourceController.Instance.ProductNameString, pluginDefinition.Name, pluginDirectory);
                             return true;
                         }
                     }
